@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Experimental.Rendering;
 
 /// <summary>
 /// Hides the enemy until the player reaches a trigger box, and deactivates it once far from the

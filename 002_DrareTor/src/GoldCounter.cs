@@ -1,5 +1,4 @@
 using DrareTor;
-using DrareTor.RPGHandler;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -101,8 +100,7 @@ public class GoldCounter : MonoBehaviour
 
 	public bool Subtract(float value)
 	{
-		// Adds rather than subtracts; callers pass a negative amount.
-		Value += value;
+		Value -= value;
 
 		return true;
 	}

@@ -66,7 +66,7 @@ public class RessurectTouch : MonoBehaviour
         List<Collider2D> cols = player.transform.GetComponents<Collider2D>().ArrayToList();
         player.transform.GetComponent<Rigidbody2D>().simulated = true;
 
-        player.transform.GetComponent<CharacterController2D>().EnableCutsceneMode();
+        player.transform.GetComponent<CharacterController2D>().EnableCutsceneMode(0);
 
         cols.ForEach(x =>
         {

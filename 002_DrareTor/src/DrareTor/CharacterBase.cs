@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Serialization;
 using UnityEngine.SceneManagement;
 
 namespace DrareTor
@@ -250,7 +249,7 @@ namespace DrareTor
             return string.Empty;
         }
 
-        public virtual void CrossFade(string StateName, float TransitionDuration)
+        public virtual void CrossFade(string StateName, float TransitionDuration = 0f)
         {
             if (logAnimator)
             {

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.U2D;
 using UnityEngine.UI;
 using Animation = UnityEngine.Animation;
 
@@ -1135,7 +1134,7 @@ namespace DrareTor
                
                 print("ShowIntersticial");
             }
-            if (damage._DeathAnimationType == Damage.DeathAnimationType.AnimationFrames)
+            if (damage._DeathAnimationType == Damage.DeathAnimationType.Animator)
             {
                 // A revive panel opens at 80% of the death animation. Real-time delays still fire
                 // when timeScale is 0.
@@ -1257,7 +1256,7 @@ namespace DrareTor
                     {
                         damage.life -= MultipliedDamage;
                         EvaporateTextPopup.Create("PlayerDamageCounterPopUp", transform.position, "-" + MultipliedDamage);
-                        if (damage._DamageAnimationType == Damage.DamageAnimationType.AnimationClip)
+                        if (damage._DamageAnimationType == Damage.DamageAnimationType.Animator)
                         {
                             CrossFade(damage.DamageAnimation, 0f);
                         }

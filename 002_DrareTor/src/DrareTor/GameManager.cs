@@ -1,5 +1,4 @@
 using Cinemachine;
-using DrareTor.RPGHandler;
 using UnityEngine;
 using UnityEngine.UI;
 namespace DrareTor
