@@ -26,7 +26,7 @@ namespace Tests
     /// <summary>
     /// Builds what a scene file would hold: objects with their components and the fields the inspector sets.
     /// </summary>
-    public static class Stage
+    public static partial class Stage
     {
         public const int GroundLayer = 8;
         public const int PlayerLayer = 9;
