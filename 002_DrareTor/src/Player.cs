@@ -43,6 +43,7 @@ public class Player : MonoBehaviour {
     isOnFloor = Physics2D.OverlapCircle(groundCheck.position, radius, whatIsGround);
 
     if (Input.GetButtonDown("Jump") || touch.jumpPressed) {
+      touch.jumpPressed = false;
       // Only queues the jump; the count is spent in FixedUpdate, so a press with no jumps left is
       // dropped.
       if (extraJumps > 0) {

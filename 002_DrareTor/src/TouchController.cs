@@ -11,7 +11,7 @@ public class TouchController : MonoBehaviour {
   }
 
   public void PressJump() {
-    // Press and release clear each other; Player clears jumpReleased after using it.
+    // Press and release clear each other; Player clears each after using it.
     jumpPressed = true;
     jumpReleased = false;
   }
