@@ -14,7 +14,8 @@ public class PowerUpLoader : MonoBehaviour
    void Start()
     {
         player = GameManager.instance.Player;
-        attack = player.GetComponentInChildren<AttackCollider>();
+        // The attack hitbox is hidden between attacks, so inactive children are searched too.
+        attack = player.GetComponentInChildren<AttackCollider>(true);
         CarregaPowerUps();
     }
 

@@ -431,7 +431,9 @@ namespace DrareTor
             // them would undo their effect.
             HandleBurning();
             HandleDizziness();
-            HandleDamage();
+            // A running move keeps its animation: the idle pose is asked for only outside moves.
+            if (!OnMove)
+                HandleDamage();
             HandleWalk();
             // Clamping comes before the jump handling, so jump hold and release logic work on the
             // clamped fall speed.
@@ -1483,7 +1485,8 @@ namespace DrareTor
             }
             if (moves[i].Misc.forceCritical)
             {
-                GetComponentInChildren<AttackCollider>().ForceCritical(moves[i].duration);
+                // The hitbox is still hidden here: the move's clip shows it once it plays.
+                GetComponentInChildren<AttackCollider>(true).ForceCritical(moves[i].duration);
             }
             if (moves[i].MoveSfx != null)
             {
