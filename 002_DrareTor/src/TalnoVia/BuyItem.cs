@@ -133,6 +133,7 @@ namespace TalnoVia
             {
                 CoinIcon.transform.gameObject.SetActive(true);
             }
+            buttonToDisable.interactable = true;
 
             if (text != null && MoneyType == moneyType._virtual)
             {
