@@ -13,7 +13,7 @@ public class DestroyParticle : MonoBehaviour {
     [Range(0,1)]
     public float sfxDestroyVolume = 1;
     // Use this for initialization
-    void Start() {
+    void OnEnable() {
         if (Pooling)
         {
             if (sfxDestroy != null)
