@@ -75,7 +75,7 @@ namespace Tests
         // Finishes the level the way the exit elevator does, and waits until the panel has saved.
         public static void Complete()
         {
-            ScorePanel.instance.CallPanel();
+            global::ScorePanel.instance.CallPanel();
             Host.StepSeconds(2);
         }
 
