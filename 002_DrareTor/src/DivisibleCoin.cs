@@ -58,7 +58,7 @@ public class DivisibleCoin : Valuable
                 // Example: Value 7 with types worth 5 and 1 might spawn one 5 and two 1s.
                 val -= cointTypes[index].Value;
 
-                i = 0;
+                i = -1;
             }
         }
 
