@@ -87,6 +87,5 @@ public class Boomerang : AttackCollider, OriginReferenceInstantiator
     public void SetOriginReference(Transform _origin)
     {
         origin = _origin;
-        var player = origin.parent.GetComponent<CharacterController2D>();
     }
 }

@@ -30,6 +30,17 @@ namespace DrareTor
         }
         public Walk walk;
 
+        [Serializable]
+        public class FlipSettings
+        {
+            /// <summary>
+            /// Percent chance to turn, rolled every frame while an abyss is ahead.
+            /// </summary>
+            [Range(0, 100)]
+            public float WhenFacingTheAbyss = 100;
+        }
+        public FlipSettings flip;
+
         [ReadOnlyInPlayMode]
         public bool grounded;
         [ReadOnlyInPlayMode]
@@ -73,13 +84,20 @@ namespace DrareTor
 
         /// <summary>
         /// On the ground, speeds up toward WalkSpeed the way it faces, by WalkAceleration per
-        /// second. A wall stops it.
+        /// second. It turns at a wall and, by chance, at an abyss; walls on both sides stop it.
         /// </summary>
         protected virtual void HandleWalk()
         {
             if (walk.disable || stunned && !walk.WalkOnDamage || !grounded)
             {
                 return;
+            }
+
+            // Range goes slightly above 100 so a chance of 100 always turns.
+            if (FacingWall || (facingAbyss && UnityEngine.Random.Range(0, 100.1f) < flip.WhenFacingTheAbyss))
+            {
+                Flip(!facingRight);
+                HandleGroundAndWallDetection();
             }
 
             if (FacingWall)

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace DrareTor
@@ -8,17 +7,6 @@ namespace DrareTor
     /// </summary>
     public class WalkerEnemy : WalkerBase
     {
-        [Serializable]
-        public class FlipSettings
-        {
-            /// <summary>
-            /// Percent chance to turn, rolled every frame while an abyss is ahead.
-            /// </summary>
-            [Range(0, 100)]
-            public float WhenFacingTheAbyss = 100;
-        }
-        public FlipSettings flip;
-
         /// <summary>
         /// Like EnemyBase, the physics step only applies root motion. Update does the rest.
         /// </summary>
@@ -40,14 +28,6 @@ namespace DrareTor
             HandleTimeCounters();
             HandleGroundAndWallDetection();
             HandleAbyssDetection();
-
-            // Range goes slightly above 100 so a chance of 100 always turns.
-            if (grounded && !stunned && (FacingWall || (facingAbyss && UnityEngine.Random.Range(0, 100.1f) < flip.WhenFacingTheAbyss)))
-            {
-                Flip(!facingRight);
-                HandleGroundAndWallDetection();
-            }
-
             HandleWalk();
         }
     }
