@@ -30,7 +30,7 @@ namespace Tests
             AttackCollider blade = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 e = Stage.Enemy<EnemyBase>(3, life: 200);
                 blade = Stage.Box("Blade", new Vector3(2, -0.5f), new Vector2(3, 1), 0, true).gameObject.AddComponent<AttackCollider>();
                 blade.DamageValue = 10;
@@ -53,7 +53,7 @@ namespace Tests
             EnemyAIAttackCollider spikes = null;
             Host.Build(() =>
             {
-                Stage.Level(false);
+                Stage.Arena(false);
                 e = Stage.Enemy<EnemyBase>(0);
                 e.damage.StunnedDuration = 0.3f;
                 e.damage.ImunityDuration = 0.5f;
@@ -90,7 +90,7 @@ namespace Tests
             EnemyBase e = null;
             Host.Build(() =>
             {
-                Stage.Level();
+                Stage.Arena();
                 e = Stage.Enemy<EnemyBase>(1.2f, life: 10);
                 e.damage._DeathAnimationType = type;
                 e.damage.DeathAnimation = "Death";
@@ -117,7 +117,7 @@ namespace Tests
             AttackerEnemy e = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 p.transform.position = new Vector3(-1.5f, 0);
                 e = Stage.Enemy<AttackerEnemy>(0);
                 Stage.Hitbox(e);
@@ -141,7 +141,7 @@ namespace Tests
             PursuerAttackerEnemy e = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 p.transform.position = new Vector3(4, 0);
                 e = Stage.Enemy<PursuerAttackerEnemy>(0);
                 Stage.Hitbox(e);
@@ -184,7 +184,7 @@ namespace Tests
             PursuerAttackerBurnerEnemy b = null;
             Host.Build(() =>
             {
-                Stage.Level();
+                Stage.Arena();
                 g = Stage.Enemy<PursuerAttackerGuarderEnemy>(-10);
                 g.GuardianArea = new Bounds(new Vector3(-10, 0), new Vector3(4, 2));
                 d = Stage.Enemy<PorsuerAttackerDefenderEnemy>(4);
@@ -215,7 +215,7 @@ namespace Tests
             EnemyBase e = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 e = Stage.Enemy<EnemyBase>(-5);
                 var ball = Host.Prefab("Fireball");
                 ball.AddComponent<Rigidbody2D>();
@@ -250,7 +250,7 @@ namespace Tests
             EnemyBase e = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 e = Stage.Enemy<EnemyBase>(3);
                 var go = Host.Prefab("Boomerang");
                 go.AddComponent<BoxCollider2D>().isTrigger = true;

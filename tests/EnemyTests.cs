@@ -42,7 +42,7 @@ namespace Tests
             NPC n = null;
             Host.Build(() =>
             {
-                Stage.Level(false);
+                Stage.Arena(false);
                 n = Stage.Enemy<NPC>(0);
                 n.Ai = new NPC.ai { walkTimeMinRange = 1, walkTimeMaxRange = 1, idleTimeMinRange = 0.5f, idleTimeMaxRange = 0.5f, ProbabilityToFlip = 100 };
                 n.Ai.WalkScope = new Bounds(Vector3.zero, new Vector3(2, 2));
@@ -67,7 +67,7 @@ namespace Tests
             CharacterController2D p = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 b = Stage.Enemy<Bat>(0, 4);
                 b.GetComponent<Rigidbody2D>().gravityScale = 0;
                 b.GetComponent<Animator>().AddState("Wake", 0.5f, new Vector3(0, -4));
@@ -90,7 +90,7 @@ namespace Tests
             ClimberSpider s = null;
             Host.Build(() =>
             {
-                Stage.Level(false);
+                Stage.Arena(false);
                 Stage.Box("OneWay", new Vector3(0, 3), new Vector2(6, 0.5f), Stage.OneWayLayer);
                 Stage.Box("Wall", new Vector3(3, 0.5f), new Vector2(2, 3));
                 s = Stage.Enemy<ClimberSpider>(0, 5.5f);
@@ -117,7 +117,7 @@ namespace Tests
             WalkerEnemy w = null;
             Host.Build(() =>
             {
-                Stage.Level(false);
+                Stage.Arena(false);
                 w = Stage.Enemy<WalkerEnemy>(0);
                 w.damage.StunnedDuration = 1.5f;
                 var m = w.gameObject.AddComponent<MotherSpiderComplement>();
@@ -148,7 +148,7 @@ namespace Tests
             EnemyBase culled = null, started = null;
             Host.Build(() =>
             {
-                p = Stage.Level();
+                p = Stage.Arena();
                 p.transform.position = new Vector3(-20, 0);
                 culled = Stage.Enemy<EnemyBase>(0);
                 var c = culled.gameObject.AddComponent<CharacterCulling>();

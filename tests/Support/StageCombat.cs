@@ -9,7 +9,7 @@ namespace Tests
         /// A level: manager, camera, audio, the damage popups, a ground with its top at y -1 and,
         /// unless left out, the player at the origin with its sprite and an attack move.
         /// </summary>
-        public static CharacterController2D Level(bool player = true)
+        public static CharacterController2D Arena(bool player = true)
         {
             Manager();
             Audio();
