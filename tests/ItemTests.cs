@@ -9,12 +9,6 @@ namespace Tests
 {
     public class ItemTests : WorldTest
     {
-        public ItemTests()
-        {
-            // A new game: the gold counter's static value is not loaded yet.
-            GoldCounter.Value = -1;
-        }
-
         static Action Scene(Action extra = null)
         {
             return () =>

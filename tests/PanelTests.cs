@@ -11,7 +11,7 @@ namespace Tests
     {
         public PanelTests()
         {
-            Stage.ResetPanels();
+            Stage.DialogPrefab();
             Host.RegisterScene("LevelSelector", null, 9);
         }
 

@@ -9,7 +9,7 @@ namespace Tests
     {
         public ShopTests()
         {
-            Stage.ResetPanels();
+            Stage.DialogPrefab();
             PlayerPrefs.SetInt("Gold", 100);
         }
 

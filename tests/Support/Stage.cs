@@ -15,6 +15,13 @@ namespace Tests
         protected WorldTest()
         {
             Host.Reset();
+            // The game's own statics outlive the world: panel registers, the loaded gold, the shop's refresh
+            // event and the elevator ride.
+            CallablePanel.ResetRegisters();
+            Stage.SetStatic(typeof(CallablePanel), "LastClear", -1f);
+            Stage.SetStatic(typeof(TalnoVia.BuyItem), "InitializeAll", null);
+            Stage.SetStatic(typeof(Elevator), "carryingPlayer", false);
+            GoldCounter.Value = -1;
         }
 
         public void Dispose()
@@ -32,6 +39,11 @@ namespace Tests
         public const int PlayerLayer = 9;
         public const int EnemyLayer = 10;
         public const int OneWayLayer = 19;
+
+        public static void SetStatic(Type type, string field, object value)
+        {
+            type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, value);
+        }
 
         public static GameObject Object(string name, Vector3 position, Transform parent = null)
         {

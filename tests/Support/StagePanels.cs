@@ -1,4 +1,3 @@
-using System.Reflection;
 using TalnoVia;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -46,14 +45,10 @@ namespace Tests
         }, index);
 
         /// <summary>
-        /// Clears the game's statics that outlive a test's world; registers the "DisplayDialogPrefab" prefab.
+        /// Registers the "DisplayDialogPrefab" prefab.
         /// </summary>
-        public static void ResetPanels()
+        public static void DialogPrefab()
         {
-            CallablePanel.ResetRegisters();
-            typeof(CallablePanel).GetField("LastClear", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1f);
-            typeof(BuyItem).GetField("InitializeAll", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            GoldCounter.Value = -1;
             Host.Prefab("DisplayDialogPrefab", p =>
             {
                 var d = p.AddComponent<RectTransform>().gameObject.AddComponent<DisplayDialog>();

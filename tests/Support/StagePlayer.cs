@@ -55,7 +55,6 @@ namespace Tests
         /// </summary>
         public static CallablePanel Panel(string name)
         {
-            CallablePanel.ResetRegisters();
             var canvas = Object("Canvas", Vector3.zero).AddComponent<Canvas>();
             var go = new GameObject(name, typeof(RectTransform));
             go.transform.SetParent(canvas.transform);
