@@ -7,16 +7,6 @@ namespace Tests
 {
     public class CombatTests : WorldTest
     {
-        class XpStrike : EnemyAIAttackCollider
-        {
-            public float Xp;
-
-            public override void RewardExperience(float xp)
-            {
-                Xp += xp;
-            }
-        }
-
         static void Throws(CharacterController2D p, GameObject prefab)
         {
             p.moves[0].Instantiate = new[] { new InstantiateUtility.DelayedInstantiate { Prefab = prefab, Offset = Vector3.right } };
@@ -44,6 +34,8 @@ namespace Tests
             blade.ForceCritical(1);
             Host.StepSeconds(0.5f);
             Assert.Equal(95, e.damage.life);
+            Host.StepSeconds(1.5f);
+            Assert.True(e.dead && p.Experience == e.RewardInExperience);
         }
 
         [Fact]
@@ -182,9 +174,10 @@ namespace Tests
             PursuerAttackerGuarderEnemy g = null;
             PorsuerAttackerDefenderEnemy d = null;
             PursuerAttackerBurnerEnemy b = null;
+            CharacterController2D p = null;
             Host.Build(() =>
             {
-                Stage.Arena();
+                p = Stage.Arena();
                 g = Stage.Enemy<PursuerAttackerGuarderEnemy>(-10);
                 g.GuardianArea = new Bounds(new Vector3(-10, 0), new Vector3(4, 2));
                 d = Stage.Enemy<PorsuerAttackerDefenderEnemy>(4);
@@ -203,9 +196,10 @@ namespace Tests
             }
             Assert.True(min > -13 && min < -11 && max > -9 && max < -7);
             Assert.True(turns > 0 && d.velocity.x != 0);
-            var hit = Stage.Strike<XpStrike>(-21);
+            var hit = Stage.Strike<AttackCollider>(-21);
+            Host.Step();
             b.TakeDamage(hit, false);
-            Assert.True(b.dead && hit.Xp >= b.RewardInExperience);
+            Assert.True(b.dead && p.Experience >= b.RewardInExperience);
         }
 
         [Fact]
@@ -225,6 +219,8 @@ namespace Tests
                 shot.DamageValue = 10;
                 shot.collisionLayer = 1 << Stage.EnemyLayer;
                 shot.explosionPrefab = Host.Prefab("Boom");
+                var main = (shot.particles = ball.AddComponent<ParticleSystem>()).main;
+                main.duration = 1;
                 Throws(p, ball);
             });
             Host.Step(5);
@@ -233,7 +229,7 @@ namespace Tests
             Host.StepSeconds(0.5f);
             Assert.Equal(20, e.damage.life);
             Assert.NotNull(GameObject.Find("Boom(Clone)"));
-            Assert.Null(GameObject.Find("Fireball(Clone)"));
+            Assert.True(GameObject.Find("Fireball(Clone)").transform.position.x > -5);
             p.Flip(true);
             Host.StepSeconds(1);
             Stage.Tap("Fire1");

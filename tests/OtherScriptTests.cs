@@ -84,7 +84,7 @@ namespace Tests
         public void Player_Melee_HitsEachEnemyInReachOncePerSwing_WithCooldown()
         {
             var p = Build();
-            p.timeNextAttack = 0.03f;
+            p.timeNextAttack = 0.1f;
             EnemyBG near = null, far = null, behind = null;
             Host.Build(() =>
             {
@@ -96,7 +96,7 @@ namespace Tests
             Assert.Equal(new[] { 1, 2, 2 }, new[] { near.health, behind.health, far.health });
             Stage.Tap("Fire1");
             Assert.Equal(1, near.health);
-            Stage.Tap("Fire1");
+            Host.Step(5);
             Stage.Tap("Fire1");
             Assert.True(near == null, "the second hit after the cooldown kills it");
             Assert.Equal(2, far.health);
@@ -105,10 +105,11 @@ namespace Tests
         [Fact]
         public void Player_Fireball_CooldownBlocksTheNextShot_NoBulletNoCooldown()
         {
-            var p = Build(0.01f);
+            var p = Build(0.1f);
             Stage.Tap("Fire2");
             Stage.Tap("Fire2");
             Assert.Single(Bullets());
+            Host.Step(5);
             Stage.Tap("Fire2");
             Assert.Equal(2, Bullets().Length);
 

@@ -291,7 +291,6 @@ namespace Tests
             CallablePanel panel = null;
             var p = Stage.Level(default, q =>
             {
-                q.damage._DeathAnimationType = CharacterBase.Damage.DeathAnimationType.Animator;
                 panel = Stage.Panel("Revive");
                 var go = Stage.Object("Lift", new Vector3(10, 1));
                 lift = go.AddComponent<Elevator>();
@@ -306,7 +305,7 @@ namespace Tests
             Assert.Same(lift, CheckPoint.LastCheckpoint);
             p.mana._Mana = 0;
             Stage.Hit(new Vector3(0.8f, 1), 100);
-            Host.Step();
+            Host.StepSeconds(2.1f);
             Assert.True(p.dead && panel.gameObject.activeSelf);
             panel.Close();
             p.CheckToCheckPointAndUseOrRestartLevel();

@@ -59,6 +59,10 @@ public class Player : MonoBehaviour {
       extraJumps = 2;
     }
 
+    // Both cooldowns count down with time, pressed or not.
+    timeAttack -= Time.deltaTime;
+    fireBall.timer -= Time.deltaTime;
+
     if (Input.GetButtonDown("Fire1")) {
       MeleeAttack();
     }
@@ -137,9 +141,6 @@ public class Player : MonoBehaviour {
 
       timeAttack = timeNextAttack;
     }
-    else {
-      timeAttack -= Time.deltaTime;
-    }
   }
 
   private void FireBall() {
@@ -147,9 +148,6 @@ public class Player : MonoBehaviour {
     if (fireBall.timer <= 0) {
       fireBall.Spawn();
       anim.SetTrigger("Attack");
-    }
-    else {
-      fireBall.timer -= Time.deltaTime;
     }
 
 

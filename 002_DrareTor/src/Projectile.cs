@@ -47,6 +47,7 @@ public class Projectile : DrareTor.AttackCollider {
     base.OnTriggerEnter2D(col);
 
     if (!collided && collisionLayer.Contains(col.gameObject.layer)) {
+      collided = true;
       rb.velocity = Vector2.zero;
       if (explosionPrefab != null) Instantiate(explosionPrefab, transform.position, transform.rotation);
 

@@ -76,6 +76,10 @@ namespace DrareTor
         public DragBox dragBox;
         #endregion
 
+        #region Experience Declaration
+        [ReadOnlyInPlayMode()] public float Experience;
+        #endregion
+
         [ReadOnlyInPlayMode()] public bool facingDraggableBox;
 
         #region Fall declaration
@@ -1110,6 +1114,12 @@ namespace DrareTor
                 damage.life = damage.MaxLife;
                 mana._Mana = mana.maxMana;
                 rootMotion.CutsceneMode = true;
+                // A flick-and-fall death turned the colliders off and launched the body.
+                foreach (Collider2D collider in GetComponents<Collider2D>())
+                {
+                    collider.enabled = true;
+                }
+                velocity = Vector2.zero;
                 // Calling Start again runs InitializeMoves, which rebuilds the combo list and the
                 // forward IDs.
                 Start();
@@ -1524,6 +1534,7 @@ namespace DrareTor
 
         public override void RewardExperience(float _Xp, Vector3 position)
         {
+            Experience += _Xp;
         }
 
         public enum damageType { normal, Burning, Dizzness, Paralysis, Glued }
