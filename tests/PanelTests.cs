@@ -24,7 +24,7 @@ namespace Tests
         [Fact]
         public void CallPanelButtonOpensAPanelThatPausesDarkensSlidesAndClosesBack()
         {
-            CallablePanel a = null, b = null, twin = null;
+            CallablePanel a = null, b = null, c = null, twin = null;
             CallPanel button = null;
             Host.Build(() =>
             {
@@ -34,6 +34,7 @@ namespace Tests
                 a = Stage.Panel<GemShop>(canvas, "Shop");
                 twin = Stage.Panel<Shop>(canvas, "Shop");
                 b = Stage.Panel<SkillPanel>(canvas, "Skills", true);
+                c = Stage.Panel<CallablePanel>(canvas, "Map");
                 button = Stage.Ui("Button", canvas).AddComponent<CallPanel>();
                 button.UniqueIDToCall = "Shop";
                 button.sfx = new AudioClip("click", 0.1f);
@@ -51,13 +52,13 @@ namespace Tests
             a.CloseThisPanelAndOpenSpecifiedPanel("Skills");
             Assert.Single(CallablePanel.OpenedPanels, b);
             Host.StepSeconds(0.5f);
-            Assert.True(Time.timeScale == 0 && a.rectTransform.anchoredPosition == a.PanelSlideFrom);
+            Assert.True(Time.timeScale == 0 && !Framing && a.rectTransform.anchoredPosition == a.PanelSlideFrom);
 
-            b.CloseAllPanelsAndOpenSpecifiedPanel("Shop");
+            b.CloseAllPanelsAndOpenSpecifiedPanel("Map");
             Host.StepSeconds(0.5f);
-            Assert.True(b == null);
-            Assert.Single(CallablePanel.OpenedPanels, a);
-            CallablePanel.Close("Shop");
+            Assert.True(b == null && !Framing);
+            Assert.Single(CallablePanel.OpenedPanels, c);
+            CallablePanel.Close("Map");
             Host.StepSeconds(1);
             Assert.True(Time.timeScale == 1 && Framing);
             Assert.Null(Object.FindObjectOfType<ScreenDarker>());
@@ -119,7 +120,7 @@ namespace Tests
             pause.LoadScene("");
             Assert.Equal(5, PlayerPrefs.GetInt("Gem"));
             Host.StepSeconds(1.1f);
-            Assert.True(pause == null && Registered<PausePanel>("Pause") != null);
+            Assert.True(pause == null && Registered<PausePanel>("Pause") != null && Time.timeScale == 1);
         }
 
         [Theory]

@@ -60,21 +60,21 @@ namespace Tests
         [Fact]
         public void RealMoneyItemsAreBoughtOnlyWhenTheBillingPaysAndNoAdsRemovesTheAds()
         {
-            BuyItem cape = null;
+            BuyItem cape = null, bow = null;
             BuyNoAds noAds = null;
-            GameObject banner = null;
             Stage.Scene("Shop", canvas =>
             {
                 cape = Stage.Item<BuyItem>(canvas, "Cape", 0, product: "cape");
+                bow = Stage.Item<BuyItem>(canvas, "Bow", 35);
                 noAds = Stage.Item<BuyNoAds>(canvas, "noads", 0, product: "noads");
-                noAds.destroyObjectOnBuy = banner = Stage.Ui("Banner", canvas);
+                noAds.destroyObjectOnBuy = noAds.gameObject;
             });
             Host.LoadScene("Shop");
             cape.Buy();
             noAds.Buy();
             Host.Step();
             Assert.Equal(new[] { "cape", "noads" }, Purchaser.instance.Requests);
-            Assert.False(PlayerPrefs.HasKey("Cape") || PlayerPrefs.HasKey("noads") || banner == null || AdmobManager.instance.BannerDestroyed);
+            Assert.False(PlayerPrefs.HasKey("Cape") || PlayerPrefs.HasKey("noads") || noAds == null || AdmobManager.instance.BannerDestroyed);
 
             Purchaser.instance.PaysNextPurchase = true;
             cape.Buy();
@@ -82,7 +82,10 @@ namespace Tests
             noAds.Buy();
             Host.Step();
             Assert.Equal((1, "Activated"), (PlayerPrefs.GetInt("Cape"), cape.text.text));
-            Assert.True(banner == null && AdmobManager.instance.BannerDestroyed && AdmobManager.instance.InterstitialDestroyed);
+            Assert.True(noAds == null && AdmobManager.instance.BannerDestroyed && AdmobManager.instance.InterstitialDestroyed);
+            bow.Buy();
+            Yes();
+            Assert.Equal((65f, "Activated"), (GoldCounter.Value, bow.text.text));
         }
 
         [Fact]

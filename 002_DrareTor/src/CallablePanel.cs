@@ -204,7 +204,7 @@ public class CallablePanel : MonoBehaviour
             Time.timeScale = 1;
         }
 
-        MonobehaviourMethods.DelayedCallRealTime(CoroutineRunner.Instance, () =>
+        MonobehaviourMethods.DelayedCall(CoroutineRunner.Instance, () =>
         {
 
             if (GameManager.instance != null && GameManager.instance.Camera != null)

@@ -29,5 +29,6 @@ public class PausePanel : CallablePanel
         // An empty name reloads the current scene.
         if(name == string.Empty) { name = SceneManager.GetActiveScene().name; }
         SceneManagerExtension.LoadSceneWithFades(name,1);
+        Close();
     }
 }

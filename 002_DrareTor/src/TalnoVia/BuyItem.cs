@@ -241,7 +241,7 @@ namespace TalnoVia
 
         private void OnDestroy()
         {
-            InitializeAll = null;
+            InitializeAll -= Initialize;
         }
     }
 }
