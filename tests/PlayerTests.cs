@@ -124,6 +124,7 @@ namespace Tests
                 fire.ManaCost = 5;
                 fire.Instantiate = new[] { new InstantiateUtility.DelayedInstantiate { Prefab = ball, Offset = new Vector3(1.5f, 0) } };
                 q.moves = new[] { attack, second, fire };
+                q.GetComponent<Animator>().AddState("Attack2", 0.5f, default, q.GetComponentInChildren<AttackCollider>(true).gameObject);
                 q.charge.Input = "Fire3";
                 q.charge.duration = 0.3f;
                 q.charge.ForwardToMove = "FireBall";

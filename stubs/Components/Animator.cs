@@ -127,11 +127,13 @@ namespace UnityEngine
                 a.time += step;
                 a.deltaPosition = s != null ? s.rootMotion * step : Vector3.zero;
                 a.deltaRotation = Quaternion.identity;
+                // An object is shown while the current state shows it, whichever other states show it too.
                 foreach (State other in a.states)
                 {
-                    if (other.activates != null && other.activates.activeSelf != (other == s))
+                    bool shown = s != null && s.activates == other.activates;
+                    if (other.activates != null && other.activates.activeSelf != shown)
                     {
-                        other.activates.SetActive(other == s);
+                        other.activates.SetActive(shown);
                     }
                 }
                 Messages.Send(a.gameObject, "OnAnimatorMove");
