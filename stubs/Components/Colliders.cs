@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: 2D colliders, each seen by the physics as axis-aligned bounds from its transform.
+// Stand-in for the Unity engine: 2D colliders, each seen by the physics as the axis-aligned bounds of its shape turned
+// with its transform; a raycast meets a box collider turned.
 using System;
 
 namespace UnityEngine
@@ -21,6 +22,10 @@ namespace UnityEngine
         }
 
         internal abstract Box Box();
+
+        // What a raycast meets: upright bounds and the z angle they turn by about their centre. Only a box turns;
+        // the other shapes are met by their bounds.
+        internal virtual (Box upright, float angle) Turned() => (Box(), 0);
 
         // Bounds of a shape of the given half size around offset, scaled by the transform.
         internal Box AroundOffset(float halfX, float halfY)
@@ -53,7 +58,14 @@ namespace UnityEngine
     {
         [field: SerializeField] public Vector2 size { get; set; } = new Vector2(1, 1);
 
-        internal override Box Box() => AroundOffset(size.x * 0.5f, size.y * 0.5f);
+        // The bounds of its four corners, turned with the transform.
+        internal override Box Box()
+        {
+            float x = size.x * 0.5f, y = size.y * 0.5f;
+            return OfPoints(new[] { new Vector2(-x, -y), new Vector2(-x, y), new Vector2(x, y), new Vector2(x, -y) });
+        }
+
+        internal override (Box upright, float angle) Turned() => (AroundOffset(size.x * 0.5f, size.y * 0.5f), transform.eulerAngles.z);
     }
 
     public class CircleCollider2D : Collider2D

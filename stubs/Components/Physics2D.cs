@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies, queries, trigger/collision messages).
+// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies, queries, raycasts that meet turned boxes,
+// trigger/collision messages).
 using System;
 using System.Collections.Generic;
 
@@ -332,13 +333,16 @@ namespace UnityEngine
             float bestT = float.PositiveInfinity;
             foreach (Collider2D c in Query(layerMask))
             {
-                Box b = c.Box();
+                // The ray is turned back into the shape's upright frame about its centre, the normal turned out again.
+                (Box b, float angle) = c.Turned();
+                Quaternion turn = Quaternion.Euler(0, 0, angle), back = Quaternion.Inverse(turn);
+                Vector2 from = b.Center + (Vector2)(back * (origin - b.Center)), dir = back * d;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
-                Vector2 normal = new Vector2(-d.x, -d.y);
+                Vector2 normal = new Vector2(-dir.x, -dir.y);
                 bool miss = false;
                 for (int axis = 0; axis < 2 && !miss; axis++)
                 {
-                    float o = axis == 0 ? origin.x : origin.y, v = axis == 0 ? d.x : d.y;
+                    float o = axis == 0 ? from.x : from.y, v = axis == 0 ? dir.x : dir.y;
                     if (Math.Abs(v) < 1e-9f)
                     {
                         miss = o < b.Min(axis) || o > b.Max(axis);
@@ -359,8 +363,9 @@ namespace UnityEngine
                 if (near < 0)
                 {
                     near = 0;
-                    normal = new Vector2(-d.x, -d.y);
+                    normal = new Vector2(-dir.x, -dir.y);
                 }
+                normal = turn * normal;
                 if (near <= distance && near < bestT)
                 {
                     bestT = near;
