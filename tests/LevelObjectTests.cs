@@ -291,6 +291,7 @@ namespace Tests
             });
             Host.SetAxis("Horizontal", 1);
             Host.StepSeconds(0.3f);
+            Assert.True(box.transform.position.x > 2.5f);
             Assert.True(box.an.GetBool("dragging"));
             Assert.Equal(RigidbodyConstraints2D.FreezePositionY, box.rb.constraints);
             Host.SetAxis("Horizontal", 0);

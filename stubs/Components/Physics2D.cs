@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies, queries, raycasts that meet turned boxes,
-// trigger/collision messages).
+// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies that push each other, queries, raycasts that
+// meet turned boxes, trigger/collision messages).
 using System;
 using System.Collections.Generic;
 
@@ -167,9 +167,12 @@ namespace UnityEngine
                     solids.Add((c, c.Box()));
                 }
             }
+            // The dynamic bodies' solid colliders: each body is stopped by or pushes the others' (Rigidbody2D.MoveAxis).
+            List<(Collider2D collider, Rigidbody2D body)> moving =
+                shapes.FindAll(s => !s.collider.isTrigger && s.body != null && s.body.bodyType == RigidbodyType2D.Dynamic);
             foreach (Rigidbody2D rb in bodies.FindAll(b => b.bodyType == RigidbodyType2D.Dynamic))
             {
-                rb.Step(dt, solids, shapes.FindAll(s => ReferenceEquals(s.body, rb) && !s.collider.isTrigger).ConvertAll(s => s.collider));
+                rb.Step(dt, solids, moving);
             }
             UpdateContacts(shapes);
         }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Rigidbody2D, a plain axis-aligned body moved by Physics2D.Simulate.
+// Stand-in for the Unity engine: Rigidbody2D, a plain axis-aligned body moved by Physics2D.Simulate that pushes the
+// dynamic bodies in its way.
 using System;
 using System.Collections.Generic;
 
@@ -42,8 +43,9 @@ namespace UnityEngine
             velocity += force * (mode == ForceMode2D.Impulse ? 1 / mass : Time.fixedDeltaTime / mass);
         }
 
-        // One physics step; a dynamic body stops at the given solids (axis by axis, x then y).
-        internal void Step(float dt, List<(Collider2D, Box)> solids, List<Collider2D> own = null)
+        // One physics step; a dynamic body stops at the given solids and at the other moving bodies' colliders, or
+        // pushes those bodies (axis by axis, x then y).
+        internal void Step(float dt, List<(Collider2D, Box)> solids, List<(Collider2D collider, Rigidbody2D body)> others = null)
         {
             lastVelocity = velocity;
             Vector2 delta;
@@ -79,42 +81,40 @@ namespace UnityEngine
             }
             velocity = v;
 
-            if (solids == null || own == null || own.Count == 0)
+            if (solids == null)
             {
                 position += delta;
                 return;
             }
-            MoveAxis(0, delta.x, own, solids);
-            MoveAxis(1, delta.y, own, solids);
+            MoveAxis(0, delta.x, solids, others, true);
+            MoveAxis(1, delta.y, solids, others, true);
         }
 
-        void MoveAxis(int axis, float d, List<Collider2D> own, List<(Collider2D, Box)> solids)
+        // Moves along one axis as far as the solids and the other bodies' colliders let it. With push, another body in
+        // the way that is not frozen on the axis is pushed on, stopped by all the rest, and this body follows it.
+        void MoveAxis(int axis, float d, List<(Collider2D, Box)> solids, List<(Collider2D collider, Rigidbody2D body)> others, bool push)
         {
             if (d == 0)
             {
                 return;
             }
+            List<Collider2D> own = others.FindAll(o => ReferenceEquals(o.body, this)).ConvertAll(o => o.collider);
             float allowed = d;
-            foreach (Collider2D c in own)
+            foreach ((Collider2D s, Box o) in solids)
             {
-                Box b = c.Box();
-                foreach ((Collider2D s, Box o) in solids)
+                allowed = Reach(axis, allowed, own, s, o);
+            }
+            RigidbodyConstraints2D frozen = axis == 0 ? RigidbodyConstraints2D.FreezePositionX : RigidbodyConstraints2D.FreezePositionY;
+            foreach ((Collider2D s, Rigidbody2D body) in others)
+            {
+                float reach = ReferenceEquals(body, this) ? allowed : Reach(axis, allowed, own, s, s.Box());
+                if (reach != allowed && push && (body.constraints & frozen) == 0)
                 {
-                    int other = 1 - axis;
-                    if (!(b.Min(other) < o.Max(other) - Physics2D.Eps && b.Max(other) > o.Min(other) + Physics2D.Eps)
-                        || Physics2D.GetIgnoreCollision(c, s))
-                    {
-                        continue;
-                    }
-                    if (d > 0 && b.Max(axis) <= o.Min(axis) + Physics2D.Eps)
-                    {
-                        allowed = Math.Min(allowed, Math.Max(0, o.Min(axis) - b.Max(axis)));
-                    }
-                    else if (d < 0 && b.Min(axis) >= o.Max(axis) - Physics2D.Eps)
-                    {
-                        allowed = Math.Max(allowed, Math.Min(0, o.Max(axis) - b.Min(axis)));
-                    }
+                    Vector2 before = body.position;
+                    body.MoveAxis(axis, allowed - reach, solids, others, false);
+                    reach += axis == 0 ? body.position.x - before.x : body.position.y - before.y;
                 }
+                allowed = reach;
             }
 
             Vector2 p = position;
@@ -123,6 +123,30 @@ namespace UnityEngine
             {
                 velocity = axis == 0 ? new Vector2(0, velocity.y) : new Vector2(velocity.x, 0);
             }
+        }
+
+        // How far (up to d) the own colliders go along the axis before they meet the collider s with bounds o.
+        static float Reach(int axis, float d, List<Collider2D> own, Collider2D s, Box o)
+        {
+            foreach (Collider2D c in own)
+            {
+                Box b = c.Box();
+                int other = 1 - axis;
+                if (!(b.Min(other) < o.Max(other) - Physics2D.Eps && b.Max(other) > o.Min(other) + Physics2D.Eps)
+                    || Physics2D.GetIgnoreCollision(c, s))
+                {
+                    continue;
+                }
+                if (d > 0 && b.Max(axis) <= o.Min(axis) + Physics2D.Eps)
+                {
+                    d = Math.Min(d, Math.Max(0, o.Min(axis) - b.Max(axis)));
+                }
+                else if (d < 0 && b.Min(axis) >= o.Max(axis) - Physics2D.Eps)
+                {
+                    d = Math.Max(d, Math.Min(0, o.Max(axis) - b.Min(axis)));
+                }
+            }
+            return d;
         }
     }
 }
