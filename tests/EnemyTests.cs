@@ -54,9 +54,10 @@ namespace Tests
             Assert.True(n.facingRight && n.transform.position.x > -2);
             Host.StepSeconds(0.5f);
             Assert.True(n.state == 0 && !n.facingRight);
+            float x = n.transform.position.x;
             n.Ai.dialogueBox.running = true;
             Host.StepSeconds(0.6f);
-            Assert.True(n.state == 1 && !n.facingRight);
+            Assert.True(n.state == 1 && !n.facingRight && Mathf.Abs(n.transform.position.x - x) < 0.2f);
             Assert.True(n.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Idle"));
         }
 

@@ -32,7 +32,7 @@ namespace Tests
             Host.SetAxis("Horizontal", 1);
             Host.Step(10);
             Assert.True(p.transform.position.x > 1.5f);
-            Assert.Equal(8f, rb.velocity.x);
+            Assert.InRange(rb.velocity.x, 7.5f, 8);
             Host.SetAxis("Horizontal", 0);
             p.touch.Move(-1);
             Host.Step(5);

@@ -21,23 +21,23 @@ namespace Tests
             Host.Step(2);
             Assert.InRange(p.velocity.x, 1, 5);
             Host.Step(5);
-            Assert.True(p.velocity.x == 6 && Plays(p, "Walk"));
+            Assert.True(p.AccumulatedSpeed == 6 && Plays(p, "Walk"));
             Stage.Hold("Fire1");
             Host.SetAxis("Horizontal", -1);
             Host.Step(10);
             Assert.True(p.facingRight && Plays(p, "WalkBack"));
-            Assert.Equal(-6, p.velocity.x, 3);
+            Assert.Equal(-6, p.AccumulatedSpeed, 3);
             Stage.Hold("Fire1", false);
             Host.Step(2);
             Assert.True(!p.facingRight && p.transform.localScale.x < 0 && Plays(p, "Walk"));
             p.slowness = true;
             Host.Step(5);
-            Assert.Equal(-4.2f, p.velocity.x, 3);
+            Assert.Equal(-4.2f, p.AccumulatedSpeed, 3);
             p.slowness = false;
             p.burning = true;
             Host.SetAxis("Horizontal", 0);
             Host.Step(5);
-            Assert.Equal(-9, p.velocity.x, 3);
+            Assert.Equal(-9, p.AccumulatedSpeed, 3);
             p.burning = false;
             Host.SetAxis("Horizontal", -1);
             Host.Step(100);
@@ -229,7 +229,7 @@ namespace Tests
             Assert.Contains(ouch, AudioSingleton.instance.sfxChannel.Played);
             Assert.NotNull(GameObject.Find("PlayerDamageCounterPopUp(Clone)"));
             Host.StepSeconds(1);
-            Assert.True(!p.stunned && p.transform.position.x < -1);
+            Assert.True(!p.stunned && p.transform.position.x < -0.5f);
         }
 
         [Theory]

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies that push each other, queries, raycasts that
-// meet turned boxes, trigger/collision messages).
+// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies that push each other and rest with friction,
+// queries, raycasts that meet turned boxes, trigger/collision messages).
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Rigidbody2D, a plain axis-aligned body moved by Physics2D.Simulate that pushes the
-// dynamic bodies in its way.
+// dynamic bodies in its way and loses speed to friction where it rests on a solid.
 using System;
 using System.Collections.Generic;
 
@@ -14,6 +14,9 @@ namespace UnityEngine
         [field: SerializeField] public RigidbodyConstraints2D constraints { get; set; }
         public Vector2 velocity { get; set; }
         public float angularVelocity { get; set; }
+
+        // The friction of Unity's default physics material.
+        const float Friction = 0.4f;
 
         internal Vector2 lastVelocity;
         bool moving;
@@ -87,16 +90,22 @@ namespace UnityEngine
                 return;
             }
             MoveAxis(0, delta.x, solids, others, true);
-            MoveAxis(1, delta.y, solids, others, true);
+            if (MoveAxis(1, delta.y, solids, others, true) && delta.y < 0)
+            {
+                // Resting on a solid: friction takes horizontal speed, up to all of it.
+                float slow = Friction * (Physics2D.gravity * gravityScale).magnitude * dt;
+                velocity = new Vector2(Mathf.MoveTowards(velocity.x, 0, slow), velocity.y);
+            }
         }
 
         // Moves along one axis as far as the solids and the other bodies' colliders let it. With push, another body in
         // the way that is not frozen on the axis is pushed on, stopped by all the rest, and this body follows it.
-        void MoveAxis(int axis, float d, List<(Collider2D, Box)> solids, List<(Collider2D collider, Rigidbody2D body)> others, bool push)
+        // Returns whether the body was stopped short.
+        bool MoveAxis(int axis, float d, List<(Collider2D, Box)> solids, List<(Collider2D collider, Rigidbody2D body)> others, bool push)
         {
             if (d == 0)
             {
-                return;
+                return false;
             }
             List<Collider2D> own = others.FindAll(o => ReferenceEquals(o.body, this)).ConvertAll(o => o.collider);
             float allowed = d;
@@ -123,6 +132,7 @@ namespace UnityEngine
             {
                 velocity = axis == 0 ? new Vector2(0, velocity.y) : new Vector2(velocity.x, 0);
             }
+            return allowed != d;
         }
 
         // How far (up to d) the own colliders go along the axis before they meet the collider s with bounds o.

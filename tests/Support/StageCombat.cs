@@ -51,6 +51,7 @@ namespace Tests
             if (e is WalkerBase w)
             {
                 w.walk.WalkAnimation = "Walk";
+                w.walk.WalkAceleration = 40;
                 w.walk.GroundLayer = w.walk.WallLayer = 1 << GroundLayer;
                 w.GroundDetectionPoint = new Vector3(0, -0.5f);
                 w.WallDetectorArea = new Bounds(new Vector3(0.6f, 0), new Vector3(0.2f, 0.8f));
