@@ -51,7 +51,6 @@ namespace UnityEngine
         float time;
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly Dictionary<string, int> ints = new Dictionary<string, int>();
 
         // Host call: registers a state; the first one is the default state. rootMotion is the
         // animated motion per second that deltaPosition reports while the state plays; activates is an
@@ -114,8 +113,6 @@ namespace UnityEngine
         public void SetTrigger(string name) => bools[name] = true;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0;
-        public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
 
         // Frame loop (after Update): advances every enabled animator and sends OnAnimatorMove.
         public static void UpdateAll(float dt)

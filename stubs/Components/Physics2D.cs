@@ -323,11 +323,6 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = AllLayers)
-        {
-            return Query(layerMask).Find(c => c.Box().Overlaps(new Box(point.x, point.y, point.x, point.y), 0));
-        }
-
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = AllLayers)
         {
             float length = (float)Math.Sqrt(direction.x * direction.x + direction.y * direction.y);

@@ -44,8 +44,6 @@ namespace UnityEngine.Tilemaps
 
         public TileBase GetTile(Vector3Int position) => tiles.TryGetValue(position, out TileBase t) ? t : null;
 
-        public bool HasTile(Vector3Int position) => tiles.ContainsKey(position);
-
         // Shrinks cellBounds to the cells that hold a tile.
         public void CompressBounds()
         {

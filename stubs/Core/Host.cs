@@ -122,8 +122,6 @@ namespace UnityEngine
             Scenes.Load(e);
         }
 
-        public static Scene ActiveScene => SceneManager.GetActiveScene();
-
         // A new asset GameObject for Resources.Load; it and what is put under it get no messages. The optional
         // build runs with messages held back; objects it makes that end up outside the prefab are woken after it.
         public static GameObject Prefab(string name, Action<GameObject> build = null)

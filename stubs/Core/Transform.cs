@@ -144,12 +144,6 @@ namespace UnityEngine
             World.ActivityChanged(go, wasActive);
         }
 
-        // Moves along the transform's own axes.
-        public void Translate(Vector3 translation) => position += rotation * translation;
-
-        // Turns about the transform's own axes.
-        public void Rotate(Vector3 eulers) => localRotation = localRotationField * Quaternion.Euler(eulers);
-
         public void SetAsLastSibling()
         {
             if (parentField != null)
@@ -172,14 +166,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.SetParent(null, true);
-            }
         }
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();

@@ -261,9 +261,7 @@ namespace UnityEngine
         public int y => position.y;
         public int z => position.z;
         public int xMin => position.x;
-        public int yMin => position.y;
         public int xMax => position.x + size.x;
-        public int yMax => position.y + size.y;
 
         public override string ToString() => $"Position: {position}, Size: {size}";
     }

@@ -6,21 +6,15 @@ namespace Cinemachine
     public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
         [field: SerializeField] public Transform Follow { get; set; }
-        [field: SerializeField] public Transform LookAt { get; set; }
-        [field: SerializeField] public int Priority { get; set; } = 10;
 
-        // The enabled virtual camera with the highest priority.
+        // The first enabled virtual camera; the game uses one, the GameManager's.
         internal static CinemachineVirtualCameraBase Live()
         {
-            CinemachineVirtualCameraBase live = null;
             foreach (CinemachineVirtualCameraBase v in World.Live<CinemachineVirtualCameraBase>())
             {
-                if (live == null || v.Priority > live.Priority)
-                {
-                    live = v;
-                }
+                return v;
             }
-            return live;
+            return null;
         }
 
         // The main camera takes the live virtual camera's position.

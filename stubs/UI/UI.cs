@@ -32,7 +32,6 @@ namespace UnityEngine
     {
         [field: SerializeField] public float alpha { get; set; } = 1;
         [field: SerializeField] public bool interactable { get; set; } = true;
-        [field: SerializeField] public bool blocksRaycasts { get; set; } = true;
     }
 }
 
