@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies, queries, trigger/collision messages).
+// Stand-in for the Unity engine: plain 2D physics (axis-aligned bodies that push each other and rest with friction,
+// queries, raycasts that meet turned boxes, trigger/collision messages).
 using System;
 using System.Collections.Generic;
 
@@ -166,9 +167,12 @@ namespace UnityEngine
                     solids.Add((c, c.Box()));
                 }
             }
+            // The dynamic bodies' solid colliders: each body is stopped by or pushes the others' (Rigidbody2D.MoveAxis).
+            List<(Collider2D collider, Rigidbody2D body)> moving =
+                shapes.FindAll(s => !s.collider.isTrigger && s.body != null && s.body.bodyType == RigidbodyType2D.Dynamic);
             foreach (Rigidbody2D rb in bodies.FindAll(b => b.bodyType == RigidbodyType2D.Dynamic))
             {
-                rb.Step(dt, solids, shapes.FindAll(s => ReferenceEquals(s.body, rb) && !s.collider.isTrigger).ConvertAll(s => s.collider));
+                rb.Step(dt, solids, moving);
             }
             UpdateContacts(shapes);
         }
@@ -319,11 +323,6 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = AllLayers)
-        {
-            return Query(layerMask).Find(c => c.Box().Overlaps(new Box(point.x, point.y, point.x, point.y), 0));
-        }
-
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = AllLayers)
         {
             float length = (float)Math.Sqrt(direction.x * direction.x + direction.y * direction.y);
@@ -332,13 +331,16 @@ namespace UnityEngine
             float bestT = float.PositiveInfinity;
             foreach (Collider2D c in Query(layerMask))
             {
-                Box b = c.Box();
+                // The ray is turned back into the shape's upright frame about its centre, the normal turned out again.
+                (Box b, float angle) = c.Turned();
+                Quaternion turn = Quaternion.Euler(0, 0, angle), back = Quaternion.Inverse(turn);
+                Vector2 from = b.Center + (Vector2)(back * (origin - b.Center)), dir = back * d;
                 float near = float.NegativeInfinity, far = float.PositiveInfinity;
-                Vector2 normal = new Vector2(-d.x, -d.y);
+                Vector2 normal = new Vector2(-dir.x, -dir.y);
                 bool miss = false;
                 for (int axis = 0; axis < 2 && !miss; axis++)
                 {
-                    float o = axis == 0 ? origin.x : origin.y, v = axis == 0 ? d.x : d.y;
+                    float o = axis == 0 ? from.x : from.y, v = axis == 0 ? dir.x : dir.y;
                     if (Math.Abs(v) < 1e-9f)
                     {
                         miss = o < b.Min(axis) || o > b.Max(axis);
@@ -359,8 +361,9 @@ namespace UnityEngine
                 if (near < 0)
                 {
                     near = 0;
-                    normal = new Vector2(-d.x, -d.y);
+                    normal = new Vector2(-dir.x, -dir.y);
                 }
+                normal = turn * normal;
                 if (near <= distance && near < bestT)
                 {
                     bestT = near;
