@@ -55,6 +55,7 @@ namespace Tests
                 spikes.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
                 spikes.DamageMultiplier = 1.5f;
                 spikes.DragForce = new Vector2(3, 1);
+                spikes.additionalStun = 0.2f;
             });
             Host.Step();
             Assert.Equal(24, e.damage.life);
@@ -63,6 +64,8 @@ namespace Tests
             Assert.Equal(new Vector2(6, 2), e.velocity);
             Host.Step(2);
             Assert.NotEqual(Color.white, e.GetComponent<SpriteRenderer>().material.color);
+            Host.StepSeconds(0.3f);
+            Assert.True(e.stunned);
             Host.StepSeconds(0.4f);
             Assert.False(e.stunned);
             e.TakeDamage(spikes, true);
@@ -144,7 +147,7 @@ namespace Tests
                 e.TurnBackTriggerArea = Stage.Area(-3, 4).Bounds;
                 var bite = Stage.EnemyMove("Attack", true, Stage.Area(1, 1.5f));
                 bite.ForwardList = new[] { new PursuerAttackerEnemy.Move.forward { ForwardTo = "Spin", minTimeToForward = 0.3f, maxTimeToForward = 0.6f } };
-                bite.CallFunctions = new[] { new CallFunction { Target = e, Method = "EnableForwardDefense" } };
+                bite.CallFunctions = new[] { new CallFunction { Target = e, Method = "EnableForwardDefense" }, new CallFunction { Target = e, Method = "EnableRootMotionRotation" } };
                 var spin = Stage.EnemyMove("Spin", false);
                 spin.animation.useRootMotion = true;
                 e.moves = new[] { bite, spin };
@@ -160,6 +163,7 @@ namespace Tests
             Host.Step(5);
             Assert.True(e.transform.position.x > x + 0.3f);
             Host.StepSeconds(0.5f);
+            Assert.Equal(5, e.GetComponent<Rigidbody2D>().gravityScale);
             p.transform.position = e.transform.position + new Vector3(-3, 0.5f);
             Host.StepSeconds(0.5f);
             Assert.False(e.facingRight);
@@ -199,7 +203,7 @@ namespace Tests
             var hit = Stage.Strike<AttackCollider>(-21);
             Host.Step();
             b.TakeDamage(hit, false);
-            Assert.True(b.dead && p.Experience >= b.RewardInExperience);
+            Assert.True(b.dead && p.Experience == b.RewardInExperience);
         }
 
         [Fact]

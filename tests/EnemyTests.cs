@@ -71,6 +71,7 @@ namespace Tests
                 p = Stage.Arena();
                 b = Stage.Enemy<Bat>(0, 4);
                 b.GetComponent<Rigidbody2D>().gravityScale = 0;
+                b.transform.eulerAngles = new Vector3(0, 0, 5);
                 b.GetComponent<Animator>().AddState("Wake", 0.5f, new Vector3(0, -4));
                 b.wake.Trigger = Stage.Area(0, 4);
                 b.wake.Trigger.Bounds.center = new Vector3(0, -4);
@@ -78,6 +79,7 @@ namespace Tests
             });
             Host.Step(10);
             Assert.True(b.waked && b.transform.position.y < 3.5f);
+            Assert.Equal(5, b.transform.eulerAngles.z, 3);
             p.transform.position = new Vector3(50, 0);
             GameManager.instance.Camera.transform.position = new Vector3(50, 0, -10);
             Host.StepSeconds(0.5f);
@@ -102,7 +104,7 @@ namespace Tests
             Host.StepSeconds(0.9f);
             Assert.True(s.transform.position.y < -0.4f && s.velocity.x > 0);
             Host.StepSeconds(0.6f);
-            Assert.True(s.transform.position.y > -0.4f && s.transform.position.x < 1.6f);
+            Assert.True(s.transform.position.y > -0.4f && s.transform.position.x < 1.6f && s.velocity.y > 4.9f);
             Host.StepSeconds(1.2f);
             Assert.True(s.transform.position.y > 2.4f && s.transform.position.x > 2.5f);
             s.TakeDamage(Stage.Strike<EnemyAIAttackCollider>(0, 50), true);

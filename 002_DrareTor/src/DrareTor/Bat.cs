@@ -30,8 +30,9 @@ namespace DrareTor
             // Stored in Awake so the reset position is where the bat stood before any movement.
             StartPosition = transform.position;
         }
-        void OneEnable()
+        public override void OnEnable()
         {
+            base.OnEnable();
             waked = false;
             CrossFade(idle.IdleAnimation);
         }
@@ -74,7 +75,7 @@ namespace DrareTor
                     yield break;
             }
             transform.position = StartPosition;
-            OneEnable();
+            OnEnable();
         }
     }
 }

@@ -63,7 +63,7 @@ namespace DrareTor
 
             animator = GetComponent<Animator>();
             spriteRenderer = GetComponent<SpriteRenderer>();
-            RandomIndex = Mathf.RoundToInt(UnityEngine.Random.Range(0f, randomVisual.Length - 1f));
+            RandomIndex = UnityEngine.Random.Range(0, randomVisual.Length);
             spriteRenderer.sprite = randomVisual[RandomIndex].IdleSprite;
             collider = GetComponent<PolygonCollider2D>();
             collider.points = spriteRenderer.sprite.vertices;

@@ -104,7 +104,7 @@ namespace DrareTor
 
         protected bool flicking;
         protected Vector3 DeltaPosition;
-        protected Quaternion DeltaRotation;
+        protected Quaternion DeltaRotation = Quaternion.identity;
         protected Vector3 TotalDisplacement;
 
         private float _gravityScaleBk;
@@ -393,9 +393,9 @@ namespace DrareTor
                 //stun
                 if (damage.StunnedDuration != 0 || Agressor.additionalStun != 0)
                 {
-                    // StunExpirationTime uses only StunnedDuration. The delayed reset of stunned
-                    // waits StunnedDuration plus additionalStun.
-                    StunExpirationTime = Time.time + damage.StunnedDuration;
+                    // Both StunExpirationTime and the delayed reset of stunned wait StunnedDuration
+                    // plus additionalStun.
+                    StunExpirationTime = Time.time + damage.StunnedDuration + Agressor.additionalStun;
                     stunned = true;
                     MonobehaviourMethods.DelayedCall(this, () => stunned = false, damage.StunnedDuration + Agressor.additionalStun);
                     // This calls the Animator directly, so it bypasses the logging in CrossFade.
@@ -486,7 +486,7 @@ namespace DrareTor
                 spriteRenderer.color = color;
 
                 for (int i = 0; i < allSpriteRenderers.Length; i++)
-                { allSpriteRenderers[i].color = color; }
+                { if (allSpriteRenderers[i] != null) allSpriteRenderers[i].color = color; }
 
                 // Two end-of-frame waits make each visible blink last two frames.
                 yield return new WaitForEndOfFrame();
@@ -494,7 +494,7 @@ namespace DrareTor
             }
 
             for (int i = 0; i < allSpriteRenderers.Length; i++)
-            { allSpriteRenderers[i].color = originalColor; }
+            { if (allSpriteRenderers[i] != null) allSpriteRenderers[i].color = originalColor; }
 
             spriteRenderer.color = originalColor;
         }
@@ -548,11 +548,10 @@ namespace DrareTor
                 spriteRenderer.material.color = transitionalColor;
                 for (int i = 0; i < allSpriteRenderers.Length; i++)
                 {
-                    // If a child renderer has been destroyed, the whole blink stops there and
-                    // colors are not reset.
+                    // A child renderer that has been destroyed is skipped.
                     if (allSpriteRenderers[i] == null)
                     {
-                        yield break;
+                        continue;
                     }
                     allSpriteRenderers[i].material.color = transitionalColor;
                 }
@@ -564,7 +563,7 @@ namespace DrareTor
             // Materials end pure white, not the cached color.
             spriteRenderer.material.color = Color.white;
             for (int i = 0; i < allSpriteRenderers.Length; i++)
-            { allSpriteRenderers[i].material.color = Color.white; }
+            { if (allSpriteRenderers[i] != null) allSpriteRenderers[i].material.color = Color.white; }
             flicking = false;
 
             // Immunity follows the red flicker. HandleTimeCounters can also start it when a stun
@@ -722,9 +721,11 @@ namespace DrareTor
 
         public virtual void DisableRootMotion()
         {
-            // Gravity is put back only if root motion was on, and the check runs before the flag
-            // is cleared. Calling this twice therefore never writes a stale backup.
-            if (rootMotion.UseRootMotion && rootMotion.disableGravityOnRootMotion)
+            // Gravity is put back only if root motion was on and EnableRootMotion turned it off,
+            // and the check runs before the flag is cleared. Root motion turned on by
+            // EnableRootMotionRotation or the inspector keeps its gravity, and calling this twice
+            // never writes a stale backup.
+            if (rootMotion.UseRootMotion && rootMotion.disableGravityOnRootMotion && rb.gravityScale == 0)
             {
                 rb.gravityScale = _gravityScaleBk;
             }

@@ -39,13 +39,14 @@ namespace DrareTor
             circlCollider = GetComponent<CircleCollider2D>();
             StartPosition = transform.position;
             GravityBkp = rb.gravityScale;
-            // Gravity starts off; it is restored in any physics step without surface contact, so
-            // the spider falls once it loses hold.
+            // Gravity starts off; it is on in any physics step without surface contact, so the
+            // spider falls once it loses hold, and off again once it holds on.
             rb.gravityScale = 0;
         }
 
-        void OneEnable()
+        public override void OnEnable()
         {
+            base.OnEnable();
             waked = false;
             CrossFade(idle.IdleAnimation, 0);
         }
@@ -64,10 +65,15 @@ namespace DrareTor
             HandleTimeCounters();
 
             // Grounded is set again by the collision callbacks after each physics step and cleared
-            // at its end, so gravity comes back on the first step with no contact.
+            // at its end, so gravity comes back on the first step with no contact and goes off on
+            // the next step with contact.
             if (Grounded == false)
             {
                 rb.gravityScale = GravityBkp;
+            }
+            else
+            {
+                rb.gravityScale = 0;
             }
 
             Walk();

@@ -392,9 +392,8 @@ namespace DrareTor{
                 if(Time.time < moves[currentMove].ForwardList[f].MaxTimeToForwardExpireTime)
                 {
                     checkRemaingForwards = true;
-                    // This adds Time.time to an absolute time. At t=10 with an expiry of 12, the
-                    // candidate is 22.
-                    float candidateExpireTime = Time.time + moves[currentMove].ForwardList[f].MaxTimeToForwardExpireTime;
+                    // The expiry is already an absolute time, so the latest one is kept as it is.
+                    float candidateExpireTime = moves[currentMove].ForwardList[f].MaxTimeToForwardExpireTime;
                     if (candidateExpireTime > remanescentForwardsExpireTime)
                     {
                         remanescentForwardsExpireTime = candidateExpireTime;
