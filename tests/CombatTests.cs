@@ -244,6 +244,7 @@ namespace Tests
         {
             CharacterController2D p = null;
             EnemyBase e = null;
+            Host.DeltaTime = 0.01f;
             Host.Build(() =>
             {
                 p = Stage.Arena();

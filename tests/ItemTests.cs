@@ -281,7 +281,7 @@ namespace Tests
             PlayerPrefs.SetInt("Gold", 40);
             PlayerPrefs.SetInt("Gem", 3);
             Host.RegisterScene("Other", Scene());
-            var player = Level();
+            var player = Level(() => GoldCounter.instance.Add(0));
             var gold = GoldCounter.instance.GetComponent<Text>();
             Assert.Equal("40", gold.text);
             Assert.Equal("3", GemCounter.Instance.GetComponent<Text>().text);
@@ -316,6 +316,9 @@ namespace Tests
             Assert.Equal(45, PlayerPrefs.GetInt("Gold"));
             Assert.Equal(5, PlayerPrefs.GetInt("Gem"));
             Assert.Equal("Best: 00:02.02", best());
+            GemCounter.Instance.Subtract(1);
+            GemCounter.Instance.SalvarValueNoRegistro();
+            Assert.Equal(4, PlayerPrefs.GetInt("Gem"));
             Stage.Complete();
             Assert.Equal("Best: 00:02.02", best());
             Host.LoadScene("Level");

@@ -104,6 +104,7 @@ namespace Tests
             Host.Build(() =>
             {
                 Stage.Box("Ledge", new Vector3(0, -1), new Vector2(4, 1));
+                Stage.Box("Tile", new Vector3(1, -1), new Vector2(1, 1));
                 var go = Stage.Object("CheckPoint", new Vector3(2.4f, 1));
                 go.AddComponent<Rigidbody2D>();
                 go.AddComponent<BoxCollider2D>();
@@ -119,6 +120,7 @@ namespace Tests
             Assert.True(CheckPoint.LastCheckpoint == null);
             Host.StepSeconds(0.5f);
             Assert.True(cp == null);
+            Assert.Single(Object.FindObjectsOfType<Elevator>());
             var elevator = GameObject.Find("CheckpointElevator(Clone)");
             Assert.Same(elevator.GetComponentInChildren<Elevator>(), CheckPoint.LastCheckpoint);
             Assert.True(Vector3.Distance(new Vector3(1, -0.5f), elevator.transform.position) < 0.01f);

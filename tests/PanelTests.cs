@@ -62,6 +62,9 @@ namespace Tests
             Host.StepSeconds(1);
             Assert.True(Time.timeScale == 1 && Framing);
             Assert.Null(Object.FindObjectOfType<ScreenDarker>());
+            c.PauseScene = false;
+            c.Call();
+            Assert.True(Time.timeScale == 1 && !c.PauseScene);
         }
 
         [Fact]

@@ -379,7 +379,7 @@ namespace Tests
             Assert.True(p.damage.MaxLife == 100 + 2 * n && p.damage.life == 100 + 2 * n && p.mana.maxMana == 20 + n);
             Assert.Equal(n, p.GetComponentInChildren<AttackCollider>(true).AddDamage);
             Assert.All(shown, go => Assert.Equal(n == 1, go.activeSelf));
-            Assert.Equal(n, PlayerPrefs.GetInt("PowerUp.FireBall"));
+            Assert.Equal(2 * n, PlayerPrefs.GetInt("PowerUp.FireBall"));
             Assert.Equal(2 * n, PlayerPrefs.GetInt("Boost_Apple"));
             Assert.Equal(n * 999999999, PlayerPrefs.GetInt("Boost_Juice"));
             skill.OnPointerDown(null);

@@ -55,9 +55,8 @@ public class Boomerang : AttackCollider, OriginReferenceInstantiator
         // The extra 0.016 lets t reach TravelDuration, so the curve is evaluated at its end value.
         while (t < TravelDuration + 0.016f)
         {
-            // Advances by the fixed step while waiting per rendered frame, so flight time depends
-            // on frame rate.
-            t += Time.fixedDeltaTime;
+            // Advances by the frame's time, since it waits per rendered frame.
+            t += Time.deltaTime;
             transform.position = Vector3.Lerp(StartPoint, EndPoint, GoingCurve.Evaluate(t / TravelDuration));
             yield return new WaitForEndOfFrame();
         }
@@ -72,7 +71,7 @@ public class Boomerang : AttackCollider, OriginReferenceInstantiator
 
         while (t < TravelDuration + 0.016f)
         {
-            t += Time.fixedDeltaTime;
+            t += Time.deltaTime;
             // Re-read every step, so the return path follows the thrower while it moves, or the
             // start point when there is none.
             transform.position = Vector3.Lerp(EndPoint, (origin != null && returnToPlayer) ? origin.position : StartPoint, BackingCurve.Evaluate(t / TravelDuration));

@@ -133,8 +133,10 @@ public class CallablePanel : MonoBehaviour
 
         transform.SetAsLastSibling();
 
-        PauseScene = true;
-        Time.timeScale = 0;
+        if (PauseScene)
+        {
+            Time.timeScale = 0;
+        }
 
         if (GameManager.instance != null && GameManager.instance.Camera != null)
         {

@@ -13,6 +13,7 @@ public class CheckPoint : MonoBehaviour
 	public LayerMask GroundLayer;
 	public float lerpSpeed = 60f;
 	float TargetXPosition;
+	bool landed;
 
 	void Start ()
 	{
@@ -26,7 +27,9 @@ public class CheckPoint : MonoBehaviour
 	}
 
 	public void OnCollisionEnter2D(Collision2D collision) {
-		if (GroundLayer.Contains(collision)) {
+		// Only the first ground contact places the elevator.
+		if (GroundLayer.Contains(collision) && !landed) {
+			landed = true;
 			// The effect and the elevator appear at the first contact point's height but at the
 			// checkpoint's own x.
 			Vector3 pos = collision.contacts [0].point;

@@ -49,8 +49,8 @@ public class GemCounter : MonoBehaviour
     }
     public void SalvarValueNoRegistro()
     {
-        print("GEMAS SALVAS: " + (int)_Value);
-        PlayerPrefs.SetInt("Gem", (int)_Value);
+        print("GEMAS SALVAS: " + (int)NewValue);
+        PlayerPrefs.SetInt("Gem", (int)NewValue);
     }
     // Update is called once per frame
     void Update()
@@ -74,8 +74,7 @@ public class GemCounter : MonoBehaviour
 
     public bool Subtract(float value)
     {
-        // Adds rather than subtracts, so callers pass a negative amount.
-        NewValue = NewValue + value;
+        NewValue = NewValue - value;
 
         return true;
     }

@@ -15,8 +15,8 @@ public class GoldCounter : MonoBehaviour
 		{
 			if (Instance == null)
 			{
-				// Access before a counter starts creates a bare object with no Text component.
-				Instance = new GameObject().AddComponent<GoldCounter>();
+				// Access before a counter starts finds the scene's counter, or creates one with its own Text.
+				Instance = FindObjectOfType<GoldCounter>() ?? new GameObject().AddComponent<Text>().gameObject.AddComponent<GoldCounter>();
 			}
 			return Instance;
 		}
@@ -107,8 +107,8 @@ public class GoldCounter : MonoBehaviour
 
 	public bool SubtractSafe(float value)
 	{
-		Value += value;
-		startValue += value;
+		Value -= value;
+		startValue -= value;
 
 		return true;
 	}

@@ -100,16 +100,15 @@ public class LevelMap : MonoBehaviour
         // Clearing happens only when the explorer enters a new cell, not every frame.
         if (a != CameraLastPosition)
         {
-            // Clears around the previous cell, since CameraLastPosition is updated only after this
-            // call.
+            // Clears around the new cell, so CameraLastPosition is updated before this call.
+            CameraLastPosition = a;
             ClearShadowMapRealtime();
         }
-        CameraLastPosition = a;
     }
 
     /// <summary>
-    /// Marks a ViewSpaceSize rectangle centred on the last cell as explored; with size 10x6 at cell
-    /// (20,8) it marks x 15..24 and y 5..10.
+    /// Marks a ViewSpaceSize rectangle centred on the explorer's cell as explored; with size 10x6 at
+    /// cell (20,8) it marks x 15..24 and y 5..10.
     /// </summary>
     private void ClearShadowMapRealtime()
     {

@@ -59,7 +59,7 @@ public class PowerUpLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// This consumes a charge just as PowerUpUse does, and equipableID is not read.
+    /// Reports whether a power-up has at least one charge, without consuming it; equipableID is not read.
     /// </summary>
     private bool IsEquiped(string powerUpName, string equipableID)
     {
@@ -68,10 +68,6 @@ public class PowerUpLoader : MonoBehaviour
             int i = PlayerPrefs.GetInt(powerUpName);
             if (i > 0)
             {
-
-                if (i != 999999999)
-                    PlayerPrefs.SetInt(powerUpName, PlayerPrefs.GetInt(powerUpName) - 1);
-
                 return true;
             }
         }
@@ -80,8 +76,7 @@ public class PowerUpLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// The FireBall and FireBall2 branches call IsEquiped and then PowerUpUse, so one load removes
-    /// two charges from a finite count. For example, 3 charges become 1.
+    /// Each stored power-up that is loaded gives up one charge. For example, 3 charges become 2.
     /// </summary>
     private void CarregaPowerUps()
     {

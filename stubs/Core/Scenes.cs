@@ -101,14 +101,16 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name, int buildIndex, bool isLoaded = true)
         {
             this.name = name;
             this.buildIndex = buildIndex;
+            this.isLoaded = isLoaded;
         }
 
         public string name { get; }
         public int buildIndex { get; }
+        public bool isLoaded { get; }
     }
 
     public static class SceneManager

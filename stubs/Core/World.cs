@@ -15,6 +15,8 @@ namespace UnityEngine
         internal static readonly List<(Object obj, double time)> destroyQueue = new List<(Object, double)>();
         internal static int hold;
         internal static bool inFrame;
+        // True while Unload takes the scene down: the scene of its objects then reports isLoaded false.
+        internal static bool unloading;
 
         // Components of type T on scene objects that are active in the hierarchy (Behaviours: also enabled). A snapshot.
         internal static IEnumerable<T> Live<T>() where T : Component
@@ -348,6 +350,7 @@ namespace UnityEngine
         // Destroys the scene's root objects (with messages); objects made meanwhile, e.g. in OnDestroy, go too.
         internal static void Unload(bool evenKept)
         {
+            unloading = true;
             for (int pass = 0; pass < 4; pass++)
             {
                 bool any = false;
@@ -361,9 +364,10 @@ namespace UnityEngine
                 }
                 if (!any)
                 {
-                    return;
+                    break;
                 }
             }
+            unloading = false;
         }
 
         // Forgets the whole world without messages.
@@ -384,6 +388,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             hold = 0;
             inFrame = false;
+            unloading = false;
         }
     }
 
