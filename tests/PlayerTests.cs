@@ -77,6 +77,13 @@ namespace Tests
             Host.Step(12);
             Stage.Tap("Jump");
             Assert.True(p.JumpCount == 2 && p.velocity.y < 15);
+            var lift = Stage.Object("Lift", default).AddComponent<MovingPlatform>();
+            lift.rb = lift.gameObject.AddComponent<Rigidbody2D>();
+            lift.rb.isKinematic = true;
+            lift.rb.velocity = Vector2.up;
+            p.MovingPlatform = lift;
+            Host.Step(60);
+            Assert.Equal(0, p.JumpCount);
         }
 
         [Theory]
@@ -116,7 +123,7 @@ namespace Tests
             {
                 var attack = Stage.Attack();
                 attack.Misc.forceCritical = true;
-                attack.Forwards = new[] { new Move.forward { ForwardTo = "Attack2", MinTimeToInput = 0.05f, MaxTimeToInput = 0.5f, MinTimeToForward = 0.3f } };
+                attack.Forwards = new[] { new Move.forward { ForwardTo = "Attack2", MinTimeToInput = 0.05f, MaxTimeToInput = 0.8f, MinTimeToForward = 0.3f } };
                 var second = Stage.Attack("Attack2");
                 second.starter = false;
                 var fire = Stage.Attack("FireBall", "Fire2");
@@ -139,6 +146,11 @@ namespace Tests
             Assert.True(p.currentMove == 1 && Plays(p, "Attack2"));
             Host.StepSeconds(0.6f);
             Assert.False(p.OnMove);
+            Stage.Tap("Fire1");
+            Host.StepSeconds(0.6f);
+            Stage.Tap("Fire1");
+            Assert.True(p.currentMove == 1 && p.OnMove);
+            Host.StepSeconds(0.6f);
 
             p.Flip(false);
             Stage.Tap("Fire2");
@@ -226,6 +238,8 @@ namespace Tests
             Host.Step();
             Assert.True(p.damage.life == 90 && p.stunned);
             Assert.Equal(new Vector2(-4, 3), p.velocity);
+            Stage.Tap("Jump");
+            Assert.Equal(0, p.JumpCount);
             Assert.Contains(ouch, AudioSingleton.instance.sfxChannel.Played);
             Assert.NotNull(GameObject.Find("PlayerDamageCounterPopUp(Clone)"));
             Host.StepSeconds(1);
@@ -249,10 +263,18 @@ namespace Tests
             Assert.InRange(p.transform.position.x, minX, maxX);
             Host.StepSeconds(0.6f);
             Assert.True(!on() && p.slowness == (flag == "Paralysis"));
+            for (int i = 0; i < 2; i++)
+            {
+                Stage.Hit(p.transform.position, 1, flag);
+                Host.StepSeconds(0.6f);
+            }
+            Assert.Equal(flag != "Glue", on());
         }
 
-        [Fact]
-        public void KillingHitStopsCameraAndMusicThenCallsTheRevivePanel()
+        [Theory]
+        [InlineData(10)]
+        [InlineData(9.99f)]
+        public void KillingHitStopsCameraAndMusicThenCallsTheRevivePanel(float hit)
         {
             CallablePanel panel = null;
             var p = Stage.Level(default, q =>
@@ -265,7 +287,7 @@ namespace Tests
             var music = AudioSingleton.instance.musicChannel;
             music.clip = new AudioClip("Song", 100);
             music.Play();
-            Stage.Hit(new Vector3(0.8f, 1), 10);
+            Stage.Hit(new Vector3(0.8f, 1), hit, "FlameDamage");
             Host.Step();
             Assert.True(p.dead && p.damage.life == 0 && Plays(p, "Death"));
             Assert.False(GameManager.instance.Camera.enabled || music.isPlaying);

@@ -438,6 +438,7 @@ namespace DrareTor
             // A running move keeps its animation: the idle pose is asked for only outside moves.
             if (!OnMove)
                 HandleDamage();
+            HandleDragBox();
             HandleWalk();
             // Clamping comes before the jump handling, so jump hold and release logic work on the
             // clamped fall speed.
@@ -459,7 +460,7 @@ namespace DrareTor
             }
             // The 0.2 s check stops a second jump from firing off the same press that started the
             // first.
-            if (Time.time > JumpTime + 0.2f && !glued)
+            if (Time.time > JumpTime + 0.2f && !glued && !stunned && !onBreakDown)
             {
                 CheckToStartJumpOnUpdate();
             }
@@ -793,8 +794,9 @@ namespace DrareTor
                 }
                 Jumping = false;
                 HoldingJump = false;
-                // JumpCount only resets when vertical velocity is exactly zero.
-                if (velocity.y == 0)
+                // JumpCount only resets when vertical velocity, relative to a moving platform under
+                // the player, is exactly zero.
+                if ((MovingPlatform == null ? velocity.y : velocity.y - MovingPlatform.rb.velocity.y) == 0)
                 {
                     JumpCount = 0;
                 }
@@ -1021,11 +1023,11 @@ namespace DrareTor
                     // live list while it runs.
                     foreach (var move in new List<Move.forward>(remaingForwardsToCheck))
                     {
-                        if (Time.time < move.MaxTimeToInput)
+                        // The window counts from the start of the move that ended. A forward whose
+                        // ForwardTo names no move (forwardToID -1) is dropped.
+                        if (Time.time < CurrentMoveStartTime + move.MaxTimeToInput && move.forwardToID != -1)
                         {
-                            // forwardToID is -1 when ForwardTo names no move, and indexing with it
-                            // would throw.
-                            if (CheckMoveToStart(moves[move.forwardToID]))
+                            if (CheckMoveToStart(moves[move.forwardToID], true))
                             {
                                 StartMove(move.forwardToID);
                                 return;
@@ -1057,7 +1059,7 @@ namespace DrareTor
                     // waitingToDelayedForward blocks scheduling more than one delayed forward per
                     // move. StartMove clears it, which cancels a pending call that has not fired
                     // yet.
-                    if (forward.ForwardTo != string.Empty && !waitingToDelayedForward)
+                    if (forward.ForwardTo != string.Empty && forward.forwardToID != -1 && !waitingToDelayedForward)
                     {
                         if (Time.time > CurrentMoveStartTime + forward.MinTimeToInput)//checks if the hits the time to the player press attack button
                         {
@@ -1239,24 +1241,28 @@ namespace DrareTor
                             {
                                 Flip(!agressorOnRight);
                                 // StopCoroutine is given a new iterator here, not the one that is
-                                // running. Because of that, a second effect of the same kind can
-                                // run alongside the first.
+                                // running, so it stops nothing; the !glued check keeps a second
+                                // glue from running alongside the first.
                                 StopCoroutine(StartGlued(Agressor));
                                 StartCoroutine(StartGlued(Agressor));
                             }
                             break;
                         case damageType.Burning:
                             Flip(!agressorOnRight);
-                            StopCoroutine(StartBurning());
-                            StartCoroutine(StartBurning());
+                            // A new hit restarts the running effect of the same kind.
+                            if (burningCoroutine != null)
+                                StopCoroutine(burningCoroutine);
+                            burningCoroutine = StartCoroutine(StartBurning());
                             break;
                         case damageType.Dizzness:
-                            StopCoroutine(StartDizziness());
-                            StartCoroutine(StartDizziness());
+                            if (dizzinessCoroutine != null)
+                                StopCoroutine(dizzinessCoroutine);
+                            dizzinessCoroutine = StartCoroutine(StartDizziness());
                             break;
                         case damageType.Paralysis:
-                            StopCoroutine(StartParalyzis());
-                            StartCoroutine(StartParalyzis());
+                            if (paralysisCoroutine != null)
+                                StopCoroutine(paralysisCoroutine);
+                            paralysisCoroutine = StartCoroutine(StartParalyzis());
                             break;
                         default:
                             break;
@@ -1321,18 +1327,24 @@ namespace DrareTor
         #endregion
 
         #region Type of Player damage Regions
+        Coroutine burningCoroutine, dizzinessCoroutine, paralysisCoroutine;
         private IEnumerator StartBurning()
         {
             burning = true;
             var emit = specialDamageState.BurningParticles.emission;
             emit.enabled = true;
             float expireTime = Time.time + specialDamageState.BurningDuration;
-            while (Time.time < expireTime)
+            while (Time.time < expireTime && !dead)
             {
-                // Burning drains life every frame without going through TakeDamage. Life can
-                // therefore reach zero or below during a burn without Die being called here.
+                // Burning drains life every frame without going through TakeDamage, so it calls
+                // Die itself when life runs out, and a death ends the burn.
                 // Example: with 1 damage per second for 3 s, the burn drains about 3 life.
                 damage.life -= Time.deltaTime * specialDamageState.BurningDamagePerSecond;
+                if (damage.life <= 0)
+                {
+                    damage.life = 0;
+                    Die(!facingRight);
+                }
                 yield return new WaitForEndOfFrame();
             }
             emit.enabled = false;
@@ -1386,11 +1398,11 @@ namespace DrareTor
         }
         #endregion
 
-        private bool CheckMoveToStart(Move move)
+        private bool CheckMoveToStart(Move move, bool queuedForward = false)
         {
             // A non-starter move can only begin as a forward from a move already running, or
-            // through remaingForwardsToCheck.
-            if (!move.starter && !OnMove)
+            // through remaingForwardsToCheck (queuedForward).
+            if (!move.starter && !OnMove && !queuedForward)
             {
                 return false;
             }
@@ -1516,12 +1528,11 @@ namespace DrareTor
             {
                 remaingForwardsToCheck = new List<Move.forward>();
             }
-            // This keeps forwards whose MaxTimeToInput is greater than the current time.
-            // MaxTimeToInput is compared here as an absolute time, while HandleMoves adds it to
-            // CurrentMoveStartTime while a move is running.
+            // This keeps forwards whose input window, counted from the move start as in
+            // HandleMoves, is still open.
             foreach (var forward in moves[currentMove].Forwards)
             {
-                if (forward.MaxTimeToInput > Time.time)
+                if (CurrentMoveStartTime + forward.MaxTimeToInput > Time.time)
                 {
                     remaingForwardsToCheck.Add(forward);
                 }
