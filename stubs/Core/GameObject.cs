@@ -42,8 +42,8 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public bool activeSelf => activeSelfField;
-        // The active scene; while it is being unloaded (scene change or quit) isLoaded is false.
-        public SceneManagement.Scene scene => new SceneManagement.Scene(SceneManagement.SceneManager.GetActiveScene().name, SceneManagement.SceneManager.GetActiveScene().buildIndex, !World.unloading);
+        // The active scene.
+        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public bool activeInHierarchy
         {

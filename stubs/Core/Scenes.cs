@@ -101,16 +101,16 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        internal Scene(string name, int buildIndex, bool isLoaded = true)
+        internal Scene(string name, int buildIndex)
         {
             this.name = name;
             this.buildIndex = buildIndex;
-            this.isLoaded = isLoaded;
         }
 
         public string name { get; }
         public int buildIndex { get; }
-        public bool isLoaded { get; }
+        // False while World.Unload takes the scene down (scene change or quit).
+        public bool isLoaded => !World.unloading;
     }
 
     public static class SceneManager
